@@ -56,6 +56,7 @@ namespace ConsoleApplication4
                                 Console.WriteLine("Timeout");
                             else
                                 Console.WriteLine("請開啟Smart API");
+                            return 1;
                         }
                     }
                     else
@@ -85,6 +86,7 @@ namespace ConsoleApplication4
                                 Console.WriteLine("Timeout");
                             else
                                 Console.WriteLine("請開啟Smart API");
+                            return 1;
                         }
 
                     }

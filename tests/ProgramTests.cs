@@ -53,9 +53,10 @@ public class ProgramTests : IDisposable
     }
 
     [Fact]
-    public void KeyNoWithNoServicePrintsTimeout()
+    public void KeyNoOrAllWithNoServicePrintsTimeoutAndExitsOne()
     {
-        Assert.Equal(("Timeout\n", 0), Run("A001"));
+        Assert.Equal(("Timeout\n", 1), Run("A001"));
+        Assert.Equal(("Timeout\n", 1), Run("ALL"));
     }
 
     [Fact]
