@@ -30,15 +30,15 @@ namespace ConsoleApplication4
             {
                 try
                 {
-                     string str = args[0];
-                    byte[] bytes = Encoding.UTF8.GetBytes("GetAccount " + str);
+                     string keyNo = args[0];
+                    byte[] bytes = Encoding.UTF8.GetBytes("GetAccount " + keyNo);
 
                     socket.Send(bytes, bytes.Length, RemoteIpEndPoint);
                     
                     string returnData;
                     string[] DataArray;
                     string TotalCount = "";
-                    if (str != "ALL")
+                    if (keyNo != "ALL")
                     {
                         try
                         {
